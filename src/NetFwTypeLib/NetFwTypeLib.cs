@@ -20,6 +20,12 @@ namespace NetFwTypeLib {
         }
     }
 
+    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [System.Runtime.InteropServices.GuidAttribute("C0E9D7FA-E07E-430A-B19A-090CE82D92E2")]
+    [System.Runtime.InteropServices.ComImportAttribute()]
+    public interface INetFwOpenPorts {
+    }
+
     /// <summary>
     /// Matched to the firewall type library by this identifier and name, so the values must equal
     /// the library's.

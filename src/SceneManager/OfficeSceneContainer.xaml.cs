@@ -12,8 +12,6 @@ using HomeWorking.Views.Windows;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using System.Windows.Forms;
-using HomeWorking.HttpRequests;
-using HomeWorking.Views.Pages.MeetingPages;
 using System.Windows.Threading;
 using System.IO;
 

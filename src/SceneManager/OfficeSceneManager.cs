@@ -4,7 +4,6 @@ using HomeWorking.Universals;
 using HomeWorking.Universals.DBQuery;
 using HomeWorking.ViewModels;
 using HomeWorking.Views;
-using HomeWorking.Views.Controls;
 using HomeWorking.Views.CustomControls;
 using HomeWorking.Views.Windows;
 using Meeting3D;

@@ -497,6 +497,7 @@ namespace HomeWorking.ViewModels
                     ContactInfo curitem = GlobalData.AllContact.FirstOrDefault(c => c.MemberID == item.MemberID);
                     if (curitem != null)
                     {
+                        curitem.IsUnread = item.IsUnread;
                         ChatMembers.Add(curitem);
                     }
                 }

@@ -1,4 +1,3 @@
-using Common.Models;
 using HomeWorking.SceneManager;
 using HomeWorking.Universals;
 using HomeWorking.Views.Windows;

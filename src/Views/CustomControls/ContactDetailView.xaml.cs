@@ -1,5 +1,3 @@
-using Common.Models;
-using HomeWorking.Events;
 using HomeWorking.Models;
 using HomeWorking.Universals;
 using HomeWorking.Views.Windows;

@@ -1,5 +1,4 @@
 using AForge.Video.DirectShow;
-using HomeWorking.Controllers;
 using HomeWorking.Models;
 using HomeWorking.SceneManager;
 using HomeWorking.Universals;

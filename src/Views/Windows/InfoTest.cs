@@ -1,7 +1,6 @@
 using System.Windows;
 using HomeWorking.ViewModels;
 using HomeWorking.Views.CustomControls;
-using HomeWorking.Views.Suspension;
 
 namespace HomeWorking.Views.Windows
 {

@@ -1,10 +1,7 @@
 using log4net;
-using HomeWorking.Infrastructure;
 using HomeWorking.SceneManager;
 using HomeWorking.Universals;
 using HomeWorking.Universals.DBQuery;
-using HomeWorking.Universals.HttpInteraction;
-using HomeWorking.Universals.WPFControls;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Threading;
-using HomeWorking.Infrastructure;
 using HomeWorking.Universals.DBQuery;
 using System.Windows.Input;
 using System.Windows.Controls;
