@@ -29,6 +29,11 @@ namespace HomeWorking.Universals
         /// <summary>
         /// 获取人员信息
         /// </summary>
-        GetPersonDetail = 1006
+        GetPersonDetail = 1006,
+
+        /// <summary>
+        /// 发送聊天消息
+        /// </summary>
+        SendChatMsg = 1008
     }
 }
