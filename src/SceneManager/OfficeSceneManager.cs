@@ -37,7 +37,7 @@ namespace HomeWorking.SceneManager
 
         private Meeting3D.enAppCameraFormat CameraFormat { get; set; }
 
-        internal Window m_3dOwner = null;
+        internal Window m_3dOwner;
 
         /// <summary>
         /// 当前打开的窗口

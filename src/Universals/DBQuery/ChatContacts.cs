@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using HomeWorking.Models;
-using Microsoft.Data.Sqlite;
 
 namespace HomeWorking.Universals.DBQuery
 {
@@ -39,20 +38,11 @@ namespace HomeWorking.Universals.DBQuery
         /// </summary>
         public List<ContactInfo> GetChatContacts()
         {
-            List<ContactInfo> contacts = new List<ContactInfo>();
-            using (SqliteCommand command = Command("SELECT MemberID, IsUnread FROM ChatContacts ORDER BY UpdateTime DESC"))
-            using (SqliteDataReader reader = command.ExecuteReader())
+            return Query("SELECT MemberID, IsUnread FROM ChatContacts ORDER BY UpdateTime DESC", reader => new ContactInfo
             {
-                while (reader.Read())
-                {
-                    contacts.Add(new ContactInfo
-                    {
-                        MemberID = reader.GetString(0),
-                        IsUnread = Text(reader, 1)
-                    });
-                }
-            }
-            return contacts;
+                MemberID = reader.GetString(0),
+                IsUnread = Text(reader, 1)
+            });
         }
     }
 }

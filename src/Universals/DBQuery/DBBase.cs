@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using Microsoft.Data.Sqlite;
@@ -51,6 +52,23 @@ CREATE TABLE IF NOT EXISTS SysMsg (ID INTEGER PRIMARY KEY AUTOINCREMENT, MsgType
                 command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
             }
             return command;
+        }
+
+        /// <summary>
+        /// The rows the query gives, each made by read.
+        /// </summary>
+        protected List<T> Query<T>(string sql, Func<SqliteDataReader, T> read, params object[] values)
+        {
+            List<T> rows = new List<T>();
+            using (SqliteCommand command = Command(sql, values))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    rows.Add(read(reader));
+                }
+            }
+            return rows;
         }
 
         protected void Execute(string sql, params object[] values)

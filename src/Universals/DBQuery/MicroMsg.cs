@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using HomeWorking.Models;
-using Microsoft.Data.Sqlite;
 
 namespace HomeWorking.Universals.DBQuery
 {
@@ -45,22 +44,13 @@ namespace HomeWorking.Universals.DBQuery
 
         private List<ChatMsg> Read(string order)
         {
-            List<ChatMsg> msgs = new List<ChatMsg>();
-            using (SqliteCommand command = Command("SELECT UserID, SendTime, Msg, MsgType FROM ChatMsg WHERE ContactID = @p0 " + order, contactId))
-            using (SqliteDataReader reader = command.ExecuteReader())
+            return Query("SELECT UserID, SendTime, Msg, MsgType FROM ChatMsg WHERE ContactID = @p0 " + order, reader => new ChatMsg
             {
-                while (reader.Read())
-                {
-                    msgs.Add(new ChatMsg
-                    {
-                        UserID = Text(reader, 0),
-                        SendTime = Text(reader, 1),
-                        Msg = Text(reader, 2),
-                        MsgType = Text(reader, 3)
-                    });
-                }
-            }
-            return msgs;
+                UserID = Text(reader, 0),
+                SendTime = Text(reader, 1),
+                Msg = Text(reader, 2),
+                MsgType = Text(reader, 3)
+            }, contactId);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using HomeWorking.Models;
-using Microsoft.Data.Sqlite;
 
 namespace HomeWorking.Universals.DBQuery
 {
@@ -19,22 +18,13 @@ namespace HomeWorking.Universals.DBQuery
         /// </summary>
         public List<SysMsg> GetSysMsgs()
         {
-            List<SysMsg> msgs = new List<SysMsg>();
-            using (SqliteCommand command = Command("SELECT MsgType, Msg, AuthorityDetails, MsgTime FROM SysMsg ORDER BY ID"))
-            using (SqliteDataReader reader = command.ExecuteReader())
+            return Query("SELECT MsgType, Msg, AuthorityDetails, MsgTime FROM SysMsg ORDER BY ID", reader => new SysMsg
             {
-                while (reader.Read())
-                {
-                    msgs.Add(new SysMsg
-                    {
-                        MsgType = Text(reader, 0),
-                        Msg = Text(reader, 1),
-                        AuthorityDetails = Text(reader, 2),
-                        MsgTime = Text(reader, 3)
-                    });
-                }
-            }
-            return msgs;
+                MsgType = Text(reader, 0),
+                Msg = Text(reader, 1),
+                AuthorityDetails = Text(reader, 2),
+                MsgTime = Text(reader, 3)
+            });
         }
     }
 }
