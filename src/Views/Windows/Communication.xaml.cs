@@ -136,11 +136,10 @@ namespace HomeWorking.Views.Windows
         {
             string uid = sender as string;
             civm.DeleteChartRecord(uid);
-            if (current != null && current.UserID == uid)
+            if (IsOpen(uid))
             {
-                current = null;
+                Select(null);
                 txtChatName.Text = string.Empty;
-                spMsgs.Children.Clear();
                 dpSend.Visibility = Visibility.Collapsed;
             }
         }
@@ -262,7 +261,8 @@ namespace HomeWorking.Views.Windows
             {
                 return;
             }
-            OfficeSceneManager.Instance.SentMessage((int)SendType.SendChatMsg, JsonConvert.SerializeObject(new Tuple<string, string>(current.UserID, text)));
+            // The receiver and the text under the keys of the engine's chat lines (ChatMsg).
+            OfficeSceneManager.Instance.SentMessage((int)SendType.SendChatMsg, JsonConvert.SerializeObject(new { sUserID = current.UserID, sMessage = text }));
             StoreLine(current.UserID, text, MsgSent);
             civm.ItemMoveToTop(current.UserID);
             txtInput.Clear();
