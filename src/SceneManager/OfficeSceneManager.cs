@@ -1031,7 +1031,7 @@ namespace HomeWorking.SceneManager
                         break;
 
                     case 4024:
-                        info = GetUtf8ObjString(i);
+                        info = Marshal.PtrToStringAnsi(i);
                         if (!string.IsNullOrEmpty(info))
                         {
                             DeleteDepartment?.Invoke(info, null);

@@ -37,8 +37,7 @@ namespace HomeWorking.Views.CustomControls
         }
 
         /// <summary>
-        /// Only the text and animation are applied here. The stored avatar is never assigned to
-        /// imgAvatar.
+        /// Empty text or avatar leaves the XAML defaults as they are.
         /// </summary>
         private void MsgBubbleRight_Loaded(object sender, RoutedEventArgs e)
         {
@@ -46,6 +45,12 @@ namespace HomeWorking.Views.CustomControls
             if (!string.IsNullOrEmpty(message))
             {
                 this.txtMsg.Text = message;
+            }
+
+            //加载头像
+            if (!string.IsNullOrEmpty(avatar))
+            {
+                this.imgAvatar.Source = FileCache.ImageCache(avatar, FileCache.ImageType.Avatars);
             }
 
             //执行动画

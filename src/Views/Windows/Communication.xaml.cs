@@ -62,25 +62,10 @@ namespace HomeWorking.Views.Windows
             InitializeComponent();
             civm = ContactInfoViewModel.Instance;
             Closing += Communication_Closing;
-            IsVisibleChanged += Communication_IsVisibleChanged;
             OfficeSceneManager.ChatInfo += OfficeSceneManager_ChatInfo;
             OfficeSceneManager.SysInfo += OfficeSceneManager_SysInfo;
             EventExpress.Instance.SendMsg += EventExpress_SendMsg;
             EventExpress.Instance.VoiceCallReminding += EventExpress_VoiceCallReminding;
-        }
-
-        /// <summary>
-        /// 显示时从引擎数据加载联系人、部门与聊天列表
-        /// </summary>
-        private void Communication_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
-        {
-            if (IsVisible)
-            {
-                civm.GetContacts();
-                civm.GetDepartmentInfos();
-                civm.GetAllChatMembers();
-                DataContext = civm;
-            }
         }
 
         /// <summary>
@@ -92,8 +77,15 @@ namespace HomeWorking.Views.Windows
             Hide();
         }
 
+        /// <summary>
+        /// 显示窗口，每次都从引擎数据加载联系人、部门与聊天列表
+        /// </summary>
         public void ToVisible()
         {
+            civm.GetContacts();
+            civm.GetDepartmentInfos();
+            civm.GetAllChatMembers();
+            DataContext = civm;
             Show();
             if (WindowState == WindowState.Minimized)
             {
