@@ -451,6 +451,7 @@ namespace HomeWorking.SceneManager
 
                 OfficeSceneManager.WindowScale += (scale, n2) =>
                 {
+                    this.WindowState = (bool)scale ? WindowState.Maximized : WindowState.Normal;
                 };
             }
             // This stays in place until SceneLoaded sets CanResize.

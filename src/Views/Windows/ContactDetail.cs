@@ -221,7 +221,7 @@ namespace HomeWorking.Views.Windows
                 return;
             }
             OfficeSceneManager.Instance.SentMessage(1009, memberID);
-            VoiceCall voiceCall = new VoiceCall(new VoiceInfo() { UserId = memberID, UserName = ContactName, AvatarUrl = AvatarUrl, Flag = "sInitiator" });
+            VoiceCall voiceCall = new VoiceCall(new VoiceInfo() { UserId = memberID, UserName = name, AvatarUrl = AvatarUrl, Flag = "sInitiator" });
             voiceCall.Show();
         }
 

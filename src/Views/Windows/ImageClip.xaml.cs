@@ -99,7 +99,7 @@ namespace HomeWorking.Views.Windows
 
                 if (bigW > bigH)
                 {
-                    var rect = new Rect(0, pt.Y - bigH / 2, bigW, bigH);
+                    var rect = new Rect(0, topV, bigW, bigH);
                     MagnifierBrush.Viewbox = rect;
                     rectVisual.SetValue(Canvas.TopProperty, topV);
                 }

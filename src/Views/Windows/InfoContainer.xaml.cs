@@ -27,8 +27,8 @@ namespace HomeWorking.Views.Windows
 
         private void InfoContainer_Loaded(object sender, RoutedEventArgs e)
         {
-            // With VoiceBoxTop at 0 the strip starts at 122, its 120 height plus 2. Otherwise it
-            // takes the top edge.
+            // With VoiceBoxTop at 0 the strip starts below the call window, at its own height
+            // plus 2 (both are 240 high). Otherwise it takes the top edge.
             if (Universals.Utility.VoiceBoxTop == 0)
             {
                 this.Top = this.Height + 2;
