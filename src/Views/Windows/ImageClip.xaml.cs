@@ -85,12 +85,10 @@ namespace HomeWorking.Views.Windows
                 if (pt.Y - rectVisual.ActualHeight / 2 < 0)
                 {
                     topV = 0;
-                    pt.Y = 0;
                 }
                 else if (pt.Y + rectVisual.ActualHeight / 2 > gridRoot.ActualHeight)
                 {
                     topV = gridRoot.ActualHeight - rectVisual.ActualHeight;
-                    pt.Y = gridRoot.ActualHeight - rectVisual.ActualHeight;
                 }
                 else
                 {
