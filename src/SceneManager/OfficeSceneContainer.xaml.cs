@@ -164,7 +164,9 @@ namespace HomeWorking.SceneManager
             icoTimer.Stop();
             notifyIcon.Dispose();
             SceneManager.Current3dWindow = null;
-            CloseTdWindow();
+            // The window is already closed, so only the scene is stopped; Close would throw here.
+            SceneManager.State = TdState.StartCloseWindow;
+            SceneManager.m_3dInterface.CloseView();
 
             // Unless a logout is in progress, the process ends here with exit code 1, even if
             // other windows are still open.
@@ -350,7 +352,8 @@ namespace HomeWorking.SceneManager
         /// <summary>
         /// While the scene is Running, the first close request is cancelled and only moves the
         /// state to StartCloseWindow. A close during ClosingWindow is also cancelled. Any other
-        /// state lets the window close.
+        /// state lets the window close. A cancelled close keeps the tray icon and the loading
+        /// overlay.
         /// </summary>
         void OfficeSceneContainer_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -364,6 +367,10 @@ namespace HomeWorking.SceneManager
                     e.Cancel = true;
                     break;
 
+            }
+            if (e.Cancel)
+            {
+                return;
             }
             icoTimer.Stop();
             notifyIcon.Dispose();
@@ -551,8 +558,9 @@ namespace HomeWorking.SceneManager
         {
             byte[] keyState = new byte[256];
             GetKeyboardState(keyState);
-            // 0x14 is the Caps Lock virtual key, and bit 0 of its state is the toggle.
-            return (((ushort)keyState[0x14]) == 1);
+            // 0x14 is the Caps Lock virtual key, and bit 0 of its state is the toggle; the high
+            // bit only tells that the key is held down.
+            return ((keyState[0x14] & 1) == 1);
         }
 
         private void NotifyTrayIcon()

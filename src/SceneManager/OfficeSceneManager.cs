@@ -178,6 +178,7 @@ namespace HomeWorking.SceneManager
                                 {
                                     m_3dInterface.SendEvent(LanCode, (sbyte*)intPtr);
                                 }
+                                Marshal.FreeHGlobal(intPtr);
                                 State = TdState.Running;
 
                                 m_FrameTime = DateTime.Now;
@@ -297,10 +298,10 @@ namespace HomeWorking.SceneManager
         {
             unsafe
             {
-                byte[] byt = Encoding.Unicode.GetBytes(msg);
-                byte[] toUtf8 = Encoding.Convert(Encoding.Unicode, Encoding.UTF8, byt);
+                byte[] toUtf8 = Encoding.UTF8.GetBytes(msg + "\0");
 
-                IntPtr ptrSRC = Marshal.StringToHGlobalUni(Encoding.Unicode.GetString(toUtf8));
+                IntPtr ptrSRC = Marshal.AllocHGlobal(toUtf8.Length);
+                Marshal.Copy(toUtf8, 0, ptrSRC, toUtf8.Length);
                 m_3dInterface.SendEvent(protocol, (sbyte*)ptrSRC);
                 Marshal.FreeHGlobal(ptrSRC);
             }
@@ -729,6 +730,8 @@ namespace HomeWorking.SceneManager
                     IntPtr replyIntPtr = Marshal.StringToHGlobalAnsi(replyUrl);
 
                     OfficeSceneManager.Instance.m_3dInterface.StartLiveShow((sbyte*)nameIntPtr, (sbyte*)replyIntPtr);
+                    Marshal.FreeHGlobal(nameIntPtr);
+                    Marshal.FreeHGlobal(replyIntPtr);
                 }
                 else
                 {
@@ -814,11 +817,10 @@ namespace HomeWorking.SceneManager
                     {
                         SysMsg sysMsg = JsonConvert.DeserializeObject<SysMsg>(info);
 
-                        HomeWorking.Universals.DBQuery.SysInfo sys = new HomeWorking.Universals.DBQuery.SysInfo();
-
-                        sys.InsertMsg(sysMsg);
-
-                        sys.Dispose();
+                        using (HomeWorking.Universals.DBQuery.SysInfo sys = new HomeWorking.Universals.DBQuery.SysInfo())
+                        {
+                            sys.InsertMsg(sysMsg);
+                        }
                         SysInfo?.Invoke(sysMsg, null);
                     }
                     catch (Exception er)
@@ -917,7 +919,7 @@ namespace HomeWorking.SceneManager
                                 if (chatInfo != null)
                                 {
                                     chatInfo.MsgType = "1";
-                                    MicroMsg microMsg = new MicroMsg(chatInfo.UserID);
+                                    using MicroMsg microMsg = new MicroMsg(chatInfo.UserID);
                                     ChatMsg lastMsg = microMsg.GetLatestChatMsg();
 
                                     if (lastMsg != null && Utility.NeedPrintDataTime(lastMsg.SendTime))
@@ -934,13 +936,13 @@ namespace HomeWorking.SceneManager
                                     }
 
                                     microMsg.InsertMsg(chatInfo);
-                                    microMsg.Dispose();
 
                                     ChatInfo?.Invoke(chatInfo, null);
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception er)
                             {
+                                LogHelper.WriteErrorLog("4016", er);
                             }
                         }
                         break;
@@ -1198,7 +1200,7 @@ namespace HomeWorking.SceneManager
 
                     if (result.Contains("\0"))
                     {
-                        result = result.Substring(0, result.IndexOf("}") + 1);
+                        result = result.Substring(0, result.IndexOf('\0'));
                     }
                 }
                 catch (Exception er)
@@ -1250,7 +1252,7 @@ namespace HomeWorking.SceneManager
 
                     if (result.Contains("\0"))
                     {
-                        result = result.Substring(0, result.IndexOf("}") + 1);
+                        result = result.Substring(0, result.IndexOf('\0'));
                     }
                 }
                 catch
@@ -1274,7 +1276,7 @@ namespace HomeWorking.SceneManager
 
                     if (result.Contains("\0"))
                     {
-                        result = result.Substring(0, result.IndexOf("}]") + 2);
+                        result = result.Substring(0, result.IndexOf('\0'));
                     }
                 }
                 catch (Exception er)

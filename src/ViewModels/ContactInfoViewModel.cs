@@ -273,7 +273,7 @@ namespace HomeWorking.ViewModels
                 }
             }
             //计算出在未分组的人已被删除或加入其他分组时的个数
-            DepartmentInfo nogroupDepart = DepartmentInfos.FirstOrDefault(p => p.ID == "");
+            DepartmentInfo nogroupDepart = DepartmentInfos?.FirstOrDefault(p => p.ID == "");
             if (nogroupDepart != null)
             {
                 List<ContactInfo> nogroupmember = GlobalData.AllContact.FindAll(p => p.DepartmentID == "");
@@ -354,7 +354,7 @@ namespace HomeWorking.ViewModels
                 }
             }
             //计算出在未分组的人已被删除或加入其他分组时的个数
-            DepartmentInfo nogroupDepart = DepartmentInfos.FirstOrDefault(p => p.ID == "");
+            DepartmentInfo nogroupDepart = DepartmentInfos?.FirstOrDefault(p => p.ID == "");
             if (nogroupDepart != null)
             {
                 List<ContactInfo> nogroupmember = GlobalData.AllContact.FindAll(p => p.DepartmentID == "");
