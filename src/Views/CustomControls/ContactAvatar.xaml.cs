@@ -37,7 +37,7 @@ namespace HomeWorking.Views.CustomControls
             DependencyProperty.Register("ContactName", typeof(string), typeof(ContactAvatar),
                 new FrameworkPropertyMetadata((d, e) =>
                 {
-                    ((ContactAvatar)d).txtContactName.Text = e.NewValue.ToString();
+                    ((ContactAvatar)d).txtContactName.Text = e.NewValue as string;
                 }));
 
         public ContactAvatar()

@@ -34,7 +34,7 @@ namespace HomeWorking.Views.CustomControls
                 {
                     var detail = (d as ContactDetailView);
 
-                    detail.txtContactName.Text = e.NewValue.ToString();
+                    detail.txtContactName.Text = e.NewValue as string;
 
                     // Action buttons are hidden when the card shows the current user. Uid is only
                     // checked here, when ContactName changes, so Uid must be set before
@@ -55,7 +55,7 @@ namespace HomeWorking.Views.CustomControls
                new FrameworkPropertyMetadata((d, e) =>
                {
                    var detail = (d as ContactDetailView);
-                   var gender = e.NewValue.ToString();
+                   var gender = e.NewValue as string;
                    // "1" and "2" become fixed display text, and any other non-empty value is shown
                    // as-is. An empty value leaves the previous text.
                    if (!string.IsNullOrEmpty(gender))
@@ -73,21 +73,21 @@ namespace HomeWorking.Views.CustomControls
              DependencyProperty.Register("Department", typeof(string), typeof(ContactDetailView),
                  new FrameworkPropertyMetadata((d, e) =>
                  {
-                     ((ContactDetailView)d).txtDepartment.Text = e.NewValue.ToString();
+                     ((ContactDetailView)d).txtDepartment.Text = e.NewValue as string;
                  }));
 
         public static readonly DependencyProperty ContactTitleProperty =
             DependencyProperty.Register("ContactTitle", typeof(string), typeof(ContactDetailView),
                 new FrameworkPropertyMetadata((d, e) =>
                 {
-                    ((ContactDetailView)d).txtTitle.Text = e.NewValue.ToString();
+                    ((ContactDetailView)d).txtTitle.Text = e.NewValue as string;
                 }));
 
         public static readonly DependencyProperty LocationProperty =
              DependencyProperty.Register("Location", typeof(string), typeof(ContactDetailView),
                  new FrameworkPropertyMetadata((d, e) =>
                  {
-                     ((ContactDetailView)d).txtLocation.Text = e.NewValue.ToString();
+                     ((ContactDetailView)d).txtLocation.Text = e.NewValue as string;
                  }));
 
         /// <summary>

@@ -22,9 +22,10 @@ namespace HomeWorking.Views.CustomControls
         private string filePath;
         private string fileName;
         private bool isAnim;
+        private bool isSent;
         /// <summary>
-        /// Only stores its arguments. The send starts in UserControl_Loaded, and every Loaded raise
-        /// starts another transfer of the same file.
+        /// Only stores its arguments. The send starts in UserControl_Loaded, on the first Loaded
+        /// raise only.
         /// </summary>
         public FileMsgBubbleRight(string path,string name,ContactInfo contactInfo,bool ani=true)
         {
@@ -53,6 +54,11 @@ namespace HomeWorking.Views.CustomControls
                 TranslateAnimationY(this.UCTrans, this.ActualHeight);
             }
             tbFileName.Text = fileName;
+            if (isSent)
+            {
+                return;
+            }
+            isSent = true;
             // Runs on the thread pool, so any change to the TextBlocks has to go through the
             // Dispatcher.
             Task task = new Task(() =>
@@ -103,14 +109,15 @@ namespace HomeWorking.Views.CustomControls
                         {
                             // With a split size of 1,000 and a 2,500-byte file, this gives 2 full
                             // chunks and a 500-byte tail. Convert.ToInt32 throws OverflowException
-                            // if either value exceeds int, and the catch below only logs it.
+                            // if either value exceeds int, and the catch below logs it and shows
+                            // the failure.
                             int splitTimes = Convert.ToInt32(FileLength / GlobalData.TcpFileSplitSize);
                             int lastPackageSize = Convert.ToInt32(FileLength % GlobalData.TcpFileSplitSize);
                             //先发送一个标头
                             byte[] head = new byte[268];
                             byte[] fileLength = BitConverter.GetBytes(FileLength);
                             byte[] name = Encoding.UTF8.GetBytes(fileName);
-                            for (int i = 0; i < fileLength.Length + name.Length; i++)
+                            for (int i = 0; i < Math.Min(fileLength.Length + name.Length, head.Length); i++)
                             {
                                 if (i < 8)
                                 {
@@ -152,7 +159,7 @@ namespace HomeWorking.Views.CustomControls
                             byte[] head = new byte[268];
                             byte[] fileLength = BitConverter.GetBytes(FileLength);
                             byte[] name = Encoding.UTF8.GetBytes(fileName);
-                            for (int i = 0; i < fileLength.Length + name.Length; i++)
+                            for (int i = 0; i < Math.Min(fileLength.Length + name.Length, head.Length); i++)
                             {
                                 if (i < 8)
                                 {
@@ -176,11 +183,12 @@ namespace HomeWorking.Views.CustomControls
                 {
                     //写错误日志
                     LogHelper.WriteErrorLog("SendFileMessage", ex);
+                    this.Dispatcher.Invoke(() => { this.tbFileSize.Text = "发送失败"; });
                 }
                 finally
                 {
                     // Each close has its own try, so a failure closing the stream still lets the
-                    // client close. Errors are only logged and the bubble shows no failure.
+                    // client close. Errors closing them are only logged.
                     try
                     {
                         //清理资源，断开连接

@@ -73,11 +73,11 @@ namespace HomeWorking.Views.CustomControls
                     }
                 ))
             );
-        public bool? IsFree
+        public string IsFree
         {
             get
             {
-                return GetValue(IsFreeProperty) as bool?;
+                return GetValue(IsFreeProperty) as string;
             }
             set
             {

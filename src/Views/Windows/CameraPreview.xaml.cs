@@ -201,7 +201,9 @@ namespace HomeWorking.Views.Windows
                     }
                     catch (Exception ex)
                     {
-                        ex.ToString();
+                        Universals.LogHelper.WriteErrorLog("GetVideoFrame", ex);
+                        btnConfirm.Visibility = Visibility.Hidden;
+                        MessageBox.Show(@"拍照失败！", @"异常");
                     }
                 }
             }

@@ -93,6 +93,7 @@ namespace HomeWorking.Views.Windows
             txtContactName.Text = name;
             //提供员工信息回调
             OfficeSceneManager.ContactDetailCallback += OfficeSceneManager_ContactDetailCallback;
+            Closed += (s, a) => OfficeSceneManager.ContactDetailCallback -= OfficeSceneManager_ContactDetailCallback;
             // On the user's own card the whole action row is collapsed, the navigation button
             // included, not just call and chat.
             if (memberID == GlobalData.UserID)

@@ -38,6 +38,7 @@ namespace HomeWorking.Views.Windows
             System.Drawing.Image bmp = System.Drawing.Image.FromFile(originImage);
             double sourceW = bmp.Width;
             double sourceH = bmp.Height;
+            bmp.Dispose();
             // Sizing and dragging are set up only for flag "2". Any other flag leaves img.Width
             // and Height unset and the image not draggable.
             if (flag == "2")

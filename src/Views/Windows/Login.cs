@@ -128,6 +128,7 @@ namespace HomeWorking.Views.Windows
                     }
                     SUser.UpdateUser(txtAccount.Text.Trim(), CryptoService.Encrypt(pwd));
 
+                    OfficeSceneManager.LoginState -= OfficeSceneManager_LoginState;
                     Close();
                 }
                 else
@@ -206,6 +207,7 @@ namespace HomeWorking.Views.Windows
             }
             string jsonStr = JsonConvert.SerializeObject(new j<string,string>(txtAccount.Text.Trim(), CryptoService.GetMd5Hash(pwd)));
 
+            OfficeSceneManager.LoginState -= OfficeSceneManager_LoginState;
             OfficeSceneManager.LoginState += OfficeSceneManager_LoginState;
             OfficeSceneManager.Instance.Open3dWindow(jsonStr);
         }

@@ -42,7 +42,7 @@ namespace HomeWorking.Views.Windows
                 lvMeetingRooms.Visibility = Visibility.Visible;
             }
             aivm.SetCurrentArea(GlobalData.CurrentLocation);
-            if (aivm.AreaInfos?.Count > 1)
+            if ((flag == "sMeeting" ? aivm.MeetingAreaInfos : aivm.AreaInfos)?.Count > 1)
             {
                 gridArea.HorizontalAlignment = HorizontalAlignment.Center;
             }

@@ -27,6 +27,7 @@ namespace HomeWorking.Views.Windows
         VoiceInfo voiceInfo;
         bool isMissedCall;
         bool isCallConn; //是否接通
+        bool isOverSent; //结束或超时消息已发出
         /// <summary>
         /// Set by whichever slide-in ran, so CloseThis slides out along the same axis it came in
         /// on.
@@ -57,21 +58,23 @@ namespace HomeWorking.Views.Windows
 
         /// <summary>
         /// Runs on every close path, including the end of the slide-out in CloseThis. It unhooks
-        /// VoiceState so the shared EventExpress stops calling into a closed window, and resets
-        /// VoiceBoxTop to -1.
+        /// VoiceState so the shared EventExpress stops calling into a closed window, resets
+        /// VoiceBoxTop to -1 and stops the window's timers.
         /// </summary>
         private void VoiceCall_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             Utility.IsSpeaking = false; //发起通话或者接收通话，此时关闭窗口，需要将此状态设置成假
             // Only the caller notifies the peer here, so a caller who closes while it is still
-            // ringing makes the other side close too.
-            if (voiceInfo != null && voiceInfo.Flag == "sInitiator")
+            // ringing makes the other side close too. Hangup and the timeout have told it already.
+            if (voiceInfo != null && voiceInfo.Flag == "sInitiator" && !isOverSent)
             {//当窗口处于等待用户接听状态时，用户关闭窗口或点击取消的时候，要让对方自动关闭
                 SceneManager.SentMessage((int)ReceiveMessageType.CommonMsgType, "sIsOver");
             }
             Utility.VoiceBoxTop = -1;
             EventExpress.Instance.VoiceState -= OfficeSceneManager_VoiceState;
             waitTimer?.Stop();
+            voiceTimer?.Stop();
+            timer?.Stop();
         }
 
         /// <summary>
@@ -272,6 +275,7 @@ namespace HomeWorking.Views.Windows
             if (state == "end")
             {
                 this.SceneManager.SentMessage((int)ReceiveMessageType.CommonMsgType, "sIsOver");
+                isOverSent = true;
                 if (isCallConn == true)//表示接通
                 {
                     EventExpress.Instance?.VoiceCallRemindingInvoke(voiceInfo.UserId, "通话时长："+txtTimeCount.Text.Trim(), 1);
@@ -345,6 +349,7 @@ namespace HomeWorking.Views.Windows
                 {
                     //发送取消消息
                     this.SceneManager.SentMessage((int)ReceiveMessageType.CommonMsgType, "sOverTime");
+                    isOverSent = true;
                     EventExpress.Instance?.VoiceCallRemindingInvoke(voiceInfo.UserId, "无人接听",0);
                     if (voiceTimer != null)
                     {//接通后选择取消，要结束计时
@@ -365,7 +370,8 @@ namespace HomeWorking.Views.Windows
         public void CloseTimer(int count = 2)
         {
             // Closes after `count` one-second ticks: 2 gives about 2 s, and 1 or less closes on
-            // the first tick.
+            // the first tick. A pending close timer is replaced, so only one close is ever due.
+            timer?.Stop();
             timer = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(1) };
             timer.Tick += (s, e) =>
             {
