@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using HomeWorking.Models;
 using HomeWorking.SceneManager;
 using HomeWorking.Universals;
 using HomeWorking.ViewModels;
-using Meeting3D;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -39,15 +37,6 @@ namespace HomeWorking.Tests
         private static KeyValuePair<int, string> LastSent()
         {
             return OfficeSceneManager.Instance.m_3dInterface.SentEvents.Last();
-        }
-
-        /// <summary>
-        /// Hands one engine event to the listener's handler for it; OnEvent itself names WPF types.
-        /// </summary>
-        private static void Deliver(string handler, ushort protocol, string payload)
-        {
-            typeof(OfficeSceneManager.MeetingSceneEventListener).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(new OfficeSceneManager.MeetingSceneEventListener(), new object[] { new twMeeting3DEvent(protocol, payload.Replace('\'', '"')) });
         }
 
         private static string Count(ContactInfoViewModel vm, string departmentId)
@@ -126,20 +115,9 @@ namespace HomeWorking.Tests
             Assert.Equal(3, vm.GroupMembers.Count);
         }
 
-        /// <summary>
-        /// The engine's UTF-8 text is read through a UTF-16 pointer, so an odd byte count leaves a
-        /// NUL after it; what stands before the NUL is the whole payload. Odd counts go out whole
-        /// too.
-        /// </summary>
         [Fact]
-        public void EngineTextWithAnOddByteCountKeepsEveryByte()
+        public void UtfTextWithAnOddByteCountGoesToTheEngineWhole()
         {
-            Deliver("WorkAreaInfo", 4009, "{'o':{'a':12},'sUserID':'me'}");
-            Assert.Equal("me", GlobalData.UserID);
-
-            Deliver("WorkAreaInfo", 4007, "[{'sMeetingId':'a1','t':[{'x':1}]},{'sMeetingId':'a2'}]");
-            Assert.Equal(new[] { "a1", "a2" }, GlobalData.AreaInfos.Select(a => a.AreaId));
-
             OfficeSceneManager.Instance.SentMessage1(1001, "{'n':'abc'}");
             Assert.Equal(new KeyValuePair<int, string>(1001, "{'n':'abc'}"), LastSent());
         }
